@@ -1,0 +1,6 @@
+using lorrevia.com.Bridge.Common;
+using lorrevia.com.DTS.Upload;
+
+namespace DTSUploadSRV
+{
+}
