@@ -11,6 +11,10 @@ namespace lorrevia.com.Bridge.Common
             : base(inMessage)
         { }
 
+        public UserException(string inMessage, Exception inInnerException)
+            : base(inMessage, inInnerException)
+        { }
+
         /// <summary>
         /// The text of an exception for a log or a message box: the message of a UserException,
         /// the type, message and stack of anything else, with the inner exceptions below it.

@@ -141,7 +141,7 @@ namespace lorrevia.com.DTS.Common
                 catch (UCSUnauthorizedException ex)
                 {
                     this.WriteErrorMessage("CallAPI", 5010, ex.Message);
-                    throw new UCSAPIControlBadRequest("API Unauthorized Exception");
+                    throw new UCSAPIControlBadRequest("API Unauthorized Exception", ex);
                 }
                 catch (System.Exception ex)
                 {
@@ -238,6 +238,11 @@ namespace lorrevia.com.DTS.Common
             : base(inMessage)
         {
         }
+
+        public UCSAPIControlException(string inMessage, System.Exception inInnerException)
+            : base(inMessage, inInnerException)
+        {
+        }
     }
 
     /// <summary>
@@ -248,6 +253,11 @@ namespace lorrevia.com.DTS.Common
     {
         public UCSAPIControlBadRequest(string inMessage)
             : base(inMessage)
+        {
+        }
+
+        public UCSAPIControlBadRequest(string inMessage, System.Exception inInnerException)
+            : base(inMessage, inInnerException)
         {
         }
     }

@@ -4,6 +4,19 @@ using lorrevia.com.UCS.Relay.Common;
 
 namespace lorrevia.com.DTS.Upload
 {
+	public enum FileCleanTypeCode
+	{
+		Backup = 100,
+		Delete = 200,
+		NoOperation = 900
+	}
+
+	public enum RunModeCode
+	{
+		Simple = 100,
+		Restart = 300
+	}
+
 	/// <summary>
 	/// アップロードのINIファイル
 	/// </summary>

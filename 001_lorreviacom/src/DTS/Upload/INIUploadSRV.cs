@@ -47,8 +47,7 @@ namespace lorrevia.com.DTS.Upload
 
         /// <summary>
         /// True when any setting saved to the INI file or any watcher has changed since the last
-        /// load or save; the enqueue interval, write-check interval and timeout flags are not
-        /// consulted here, although Save writes them.
+        /// load or save.
         /// </summary>
         public bool Updated
         {
@@ -58,6 +57,9 @@ namespace lorrevia.com.DTS.Upload
                 if (m_UpdatedServiceStartWaitSeconds_Quick) return true;
                 if (m_UpdatedWorkerThreadCount) return true;
                 if (m_UpdatedWorkerThreadIntervalMilliSeconds) return true;
+                if (m_UpdatedCheckEnqueueIntervalMilliSeconds) return true;
+                if (m_UpdatedUploadFileWriteCheckIntervalSeconds) return true;
+                if (m_UpdatedHttpTimeoutSeconds) return true;
                 if (m_UpdatedUploadFolderName) return true;
                 if (m_UpdatedBackupFolderName) return true;
                 if (m_UpdatedWatcherIDs) return true;
