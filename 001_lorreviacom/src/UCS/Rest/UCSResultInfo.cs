@@ -66,9 +66,12 @@ namespace lorrevia.com.UCS.Rest
                 this.BadRequest_ErrorCD = tJsonErrorResult.ErrorCD;
                 this.BadRequest_Description = tJsonErrorResult.Description ?? string.Empty;
             }
-            catch (System.Runtime.Serialization.SerializationException)
+            catch (System.Exception)
             {
-                // Not a JsonErrorResult (e.g. a proxy's error page): no code, the body as text.
+                // Not a JsonErrorResult (e.g. a proxy's error page, or "null"): no code, the body as
+                // text. The serializer's exception type varies (Mono wraps some in
+                // TargetInvocationException), so every one is taken here.
+                this.BadRequest_ErrorCD = 0;
                 this.BadRequest_Description = this.Content;
             }
         }
