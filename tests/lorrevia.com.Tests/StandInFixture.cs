@@ -190,6 +190,28 @@ namespace lorrevia.com.Tests
         }
 
         /// <summary>
+        /// Runs a program of bin/ at the root under mono, with the given standard input; gives its
+        /// exit code and its output.
+        /// </summary>
+        public int RunProgram(string inProgram, string inInput, out string outOutput, params string[] inArguments)
+        {
+            var info = new ProcessStartInfo("mono", "\"" + Path.Combine(this.RepositoryPath, "bin", inProgram) + "\" " + string.Join(" ", Array.ConvertAll(inArguments, a => "\"" + a + "\"")))
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            using (var process = Process.Start(info))
+            {
+                process.StandardInput.Write(inInput);
+                process.StandardInput.Close();
+                outOutput = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return process.ExitCode;
+            }
+        }
+
+        /// <summary>
         /// Writes a settings file of the INI folder of a system.
         /// </summary>
         public string WriteINI(string inSystemCD, string inFileName, params string[] inLines)
