@@ -207,7 +207,7 @@ namespace DTSUploadSetting
                 }
                 else
                 {
-                    this.INIUploadSRV_Setting_Watcher.FileCleanType = FileCleanTypeCode.Remove;
+                    this.INIUploadSRV_Setting_Watcher.FileCleanType = FileCleanTypeCode.Delete;
                 }
                 this.INIUploadSRV_Setting_Watcher.OwnerCD = this.textBoxOwnerCD.Text;
                 // DatasetID, DatasetName, DatasetType and StorageType come from the server

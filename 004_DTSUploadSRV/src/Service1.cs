@@ -484,7 +484,7 @@ namespace DTSUploadSRV
 
                         // The upload is saved to status before it is queued, so a crash after the
                         // move is restored at the next start.
-                        fileWatcher.INIUploadSRV_Setting_Watcher.INIUploadSRV_Status_Watcher.AddInstance(RunModeCode.唯一, uploadID, uploadFilePath);
+                        fileWatcher.INIUploadSRV_Setting_Watcher.INIUploadSRV_Status_Watcher.AddInstance(RunModeCode.Simple, uploadID, uploadFilePath);
                         fileWatcher.RemoveWaitFille(waitFile);
 
                         QueueInstance queueInstance = new QueueInstance(this, fileWatcher.INIUploadSRV_Setting_Watcher, uploadID, uploadFilePath);
