@@ -139,6 +139,22 @@ namespace lorrevia.com.Tests
             return File.Exists(path) ? File.ReadAllBytes(path) : null;
         }
 
+        /// <summary>
+        /// Sets the uploads the server lists for restart (status 800) to cancelled, so that a
+        /// service started next restarts only what its test leaves.
+        /// </summary>
+        public void CloseInterruptedUploads()
+        {
+            string folder = Path.Combine(this.RelayFolderPath, "Uploads");
+            if (Directory.Exists(folder))
+            {
+                foreach (string path in Directory.GetFiles(folder))
+                {
+                    File.WriteAllText(path, File.ReadAllText(path).Replace("\"UploadStatus\":800", "\"UploadStatus\":300"));
+                }
+            }
+        }
+
         public void SetUploadStatus(string inUploadID, int inStatus)
         {
             string path = Path.Combine(this.RelayFolderPath, "Uploads", inUploadID + ".json");

@@ -13,8 +13,8 @@ namespace lorrevia.com.Bridge.Common
     /// there: GetNTService gives null.
     /// On Windows it is a ServiceController. Under Mono a service is run by mono-service:
     /// - installed: the service's program (DTSUploadSRV.exe for BRGEnvironments_Service.DTSUploadSRV,
-    ///   UCSConditionSRV.exe for UCSConditionSRV) stands in the folder of lorrevia.com.dll, which is
-    ///   the folder of the programs;
+    ///   UCSConditionSRV.exe for UCSConditionSRV) stands in the folder of the running program, the
+    ///   folder of the programs;
     /// - lock file: GetLockFilePath, &lt;BRGEnvironments.RootFolderPath&gt;/Temp/BRG/&lt;service name&gt;.lock;
     ///   mono-service writes its process ID in it and removes it when it ends;
     /// - Running: the lock file names a live mono-service process that catches SIGTERM (mono-service
@@ -88,7 +88,7 @@ namespace lorrevia.com.Bridge.Common
                 {
                     return null;
                 }
-                string programFilePath = Path.Combine(Path.GetDirectoryName(typeof(NTService).Assembly.Location), fileName);
+                string programFilePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, fileName);
                 if (!File.Exists(programFilePath))
                 {
                     return null;

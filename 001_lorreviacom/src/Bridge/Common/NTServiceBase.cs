@@ -15,7 +15,6 @@ namespace lorrevia.com.Bridge.Common
     /// StopRequestEvent once (if MonitorStartEvent was raised) and joins the threads for at most
     /// 15 seconds. Messages are the numbered texts of the module's resource, written to
     /// Log/&lt;SystemCD&gt;/&lt;Module&gt;/.
-    /// A test drives the same steps in its own process with Start_InProcess and Stop_InProcess.
     /// </summary>
     public class NTServiceBase : ServiceBase
     {
@@ -32,7 +31,6 @@ namespace lorrevia.com.Bridge.Common
         private readonly object m_StopLock = new object();
         private volatile bool m_StopRequested = false;
         private bool m_MonitorStarted = false;
-        private bool m_InProcess = false;
         private int m_StopMyServiceCalled = 0;
 
         /// <summary>
@@ -150,24 +148,6 @@ namespace lorrevia.com.Bridge.Common
         }
 
         /// <summary>
-        /// Runs what OnStart runs, in the calling process, for tests. False: InitializeEvent
-        /// refused the start. StopMyService then stops the service as Stop_InProcess does.
-        /// </summary>
-        public bool Start_InProcess(params string[] inArguments)
-        {
-            m_InProcess = true;
-            return doStart(inArguments);
-        }
-
-        /// <summary>
-        /// Runs what OnStop runs, in the calling process, for tests.
-        /// </summary>
-        public void Stop_InProcess()
-        {
-            doStop();
-        }
-
-        /// <summary>
         /// Stops the service from inside. Under Mono it sends SIGTERM to its own process (mono-service
         /// then calls OnStop and ends the process; ServiceBase.Stop() would leave the process
         /// running); on Windows it calls ServiceBase.Stop(). Only the first call acts.
@@ -176,11 +156,6 @@ namespace lorrevia.com.Bridge.Common
         {
             if (Interlocked.Exchange(ref m_StopMyServiceCalled, 1) != 0)
             {
-                return;
-            }
-            if (m_InProcess)
-            {
-                ThreadPool.QueueUserWorkItem(delegate { doStop(); });
                 return;
             }
             if (NTService.IsMono)
