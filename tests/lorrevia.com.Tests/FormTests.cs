@@ -68,6 +68,15 @@ namespace lorrevia.com.Tests
             return m_Resource.GetMessage(inMessageCD, inValues);
         }
 
+        private static string ReadFrom(string inPath, long inStart)
+        {
+            using (var stream = new FileStream(inPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                stream.Position = inStart;
+                return new StreamReader(stream).ReadToEnd();
+            }
+        }
+
         private static void Set(Form inDialog, string inName, string inText)
         {
             FormDriver.Find<Control>(inDialog, inName).Text = inText;
@@ -226,13 +235,15 @@ namespace lorrevia.com.Tests
             var status = (ToolStripStatusLabel)m_Driver.Form.Controls.OfType<StatusStrip>().Single().Items["toolServiceStatus"];
             Assert.Equal("Upload Service Stopped", status.Text);
 
+            string log = Path.Combine(m_Fixture.RootFolderPath, "Log", "DTS", "DTSUploadSRV", "UTC" + DateTime.UtcNow.ToString("yyyyMMdd") + ".brglog");
+            long logStart = File.Exists(log) ? new FileInfo(log).Length : 0;
             m_Driver.Do(form => FormDriver.Menu(form, "Service(&S)", "Start").PerformClick(), FormDriver.Answer(DialogResult.OK));
             Assert.Equal(Message(1200), m_Driver.Messages.Last());
             Assert.True(SpinWait.SpinUntil(() => status.Text == "Upload Service Running", 60000), status.Text);
             Assert.False(FormDriver.Menu(m_Driver.Form, "Service(&S)", "Start").Enabled);
-            // Started with QuickStart: its start wait is the quick one (0 s), so the watchers start at once.
-            string log = Path.Combine(m_Fixture.RootFolderPath, "Log", "DTS", "DTSUploadSRV", "UTC" + DateTime.UtcNow.ToString("yyyyMMdd") + ".brglog");
-            Assert.True(SpinWait.SpinUntil(() => File.Exists(log) && new FileInfo(log).LastWriteTimeUtc > DateTime.UtcNow.AddSeconds(-5), 20000));
+            // Started with QuickStart: its start wait is the quick one (0 s, not the boot wait of
+            // 600 s), so its first monitor pass (the DTS file clean-up, 490) comes at once.
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(log) && ReadFrom(log, logStart).Contains("\t490\t"), 20000));
 
             m_Driver.Do(form => FormDriver.Menu(form, "Service(&S)", "Stop").PerformClick(), FormDriver.Answer(DialogResult.Yes));
             Assert.Equal(Message(1310), m_Driver.Messages.Last());
