@@ -38,6 +38,12 @@ namespace lorrevia.com.Tests
         public void Dispose()
         {
             m_Driver?.Dispose();
+            NTService service = NTService.GetNTService(BRGEnvironments_Service.DTSUploadSRV);
+            if (service != null && service.Status != NTService.NTServiceStatus.Stopped)
+            {
+                service.Stop_NoWait();
+                service.Wait();
+            }
         }
 
         private string WriteWatcher(string inWatcherID, string inMask, bool inEnable)
@@ -66,15 +72,6 @@ namespace lorrevia.com.Tests
         private string Message(int inMessageCD, params string[] inValues)
         {
             return m_Resource.GetMessage(inMessageCD, inValues);
-        }
-
-        private static string ReadFrom(string inPath, long inStart)
-        {
-            using (var stream = new FileStream(inPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            {
-                stream.Position = inStart;
-                return new StreamReader(stream).ReadToEnd();
-            }
         }
 
         private static void Set(Form inDialog, string inName, string inText)
@@ -239,11 +236,12 @@ namespace lorrevia.com.Tests
             long logStart = File.Exists(log) ? new FileInfo(log).Length : 0;
             m_Driver.Do(form => FormDriver.Menu(form, "Service(&S)", "Start").PerformClick(), FormDriver.Answer(DialogResult.OK));
             Assert.Equal(Message(1200), m_Driver.Messages.Last());
-            Assert.True(SpinWait.SpinUntil(() => status.Text == "Upload Service Running", 60000), status.Text);
-            Assert.False(FormDriver.Menu(m_Driver.Form, "Service(&S)", "Start").Enabled);
+            // The label changes before the menu items, on the form's thread.
+            ToolStripMenuItem start = FormDriver.Menu(m_Driver.Form, "Service(&S)", "Start");
+            Assert.True(SpinWait.SpinUntil(() => status.Text == "Upload Service Running" && !start.Enabled, 60000), status.Text);
             // Started with QuickStart: its start wait is the quick one (0 s, not the boot wait of
             // 600 s), so its first monitor pass (the DTS file clean-up, 490) comes at once.
-            Assert.True(SpinWait.SpinUntil(() => File.Exists(log) && ReadFrom(log, logStart).Contains("\t490\t"), 20000));
+            Assert.True(SpinWait.SpinUntil(() => StandInFixture.ReadFrom(log, logStart).Contains("\t490\t"), 20000));
 
             m_Driver.Do(form => FormDriver.Menu(form, "Service(&S)", "Stop").PerformClick(), FormDriver.Answer(DialogResult.Yes));
             Assert.Equal(Message(1310), m_Driver.Messages.Last());

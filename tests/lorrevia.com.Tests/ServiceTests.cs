@@ -73,15 +73,7 @@ namespace lorrevia.com.Tests
 
         private string NewLog()
         {
-            if (!File.Exists(m_LogPath))
-            {
-                return string.Empty;
-            }
-            using (var stream = new FileStream(m_LogPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            {
-                stream.Position = m_LogStart;
-                return new StreamReader(stream).ReadToEnd();
-            }
+            return StandInFixture.ReadFrom(m_LogPath, m_LogStart);
         }
 
         private static bool WaitFor(Func<bool> inCondition, int inSeconds)
@@ -229,18 +221,9 @@ namespace lorrevia.com.Tests
             string path = Path.Combine(m_Fixture.RootFolderPath, "in", Guid.NewGuid().ToString("N"), "cut.bin");
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllBytes(path, new byte[inLength]);
-            string bucket = m_Fixture.SetRelaySetting("Bucket", "no-such-bucket");
-            try
-            {
-                var control = new UploadControl(INIRelayENV.GetInstance(), UploadAgentTypeCode.WindowsCommand, Code_OwnerCD.GetID(StandInFixture.c_OwnerCD));
-                control.Exec_Start(new SpecifiedInfo(inNetworkBandwidthMbps, null, null, 1, false, 30), m_Fixture.DatasetID, null, FileCleanTypeCode.NoOperation, path, 0);
-                Assert.True(control.Abort);
-                return control;
-            }
-            finally
-            {
-                m_Fixture.SetRelaySetting("Bucket", bucket);
-            }
+            UploadControl control = m_Fixture.StartRefusedUpload(path, inNetworkBandwidthMbps);
+            Assert.True(control.Abort);
+            return control;
         }
 
         [Fact]

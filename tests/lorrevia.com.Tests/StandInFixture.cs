@@ -155,6 +155,41 @@ namespace lorrevia.com.Tests
             }
         }
 
+        /// <summary>
+        /// Starts an upload of a file that storage refuses (no such bucket), as a cut off upload
+        /// is left: the continue file kept and the server listing it for restart (800).
+        /// </summary>
+        public DTS.Upload.UploadControl StartRefusedUpload(string inPath, int? inNetworkBandwidthMbps)
+        {
+            string bucket = SetRelaySetting("Bucket", "no-such-bucket");
+            try
+            {
+                var control = new DTS.Upload.UploadControl(UCS.Relay.Common.INIRelayENV.GetInstance(), DTS.Json.UploadAgentTypeCode.WindowsCommand, Code_OwnerCD.GetID(c_OwnerCD));
+                control.Exec_Start(new DTS.Common.SpecifiedInfo(inNetworkBandwidthMbps, null, null, 1, false, 30), this.DatasetID, null, DTS.Upload.FileCleanTypeCode.NoOperation, inPath, 0);
+                return control;
+            }
+            finally
+            {
+                SetRelaySetting("Bucket", bucket);
+            }
+        }
+
+        /// <summary>
+        /// A file's text from a position on, while another process may be writing it.
+        /// </summary>
+        public static string ReadFrom(string inPath, long inStart)
+        {
+            if (!File.Exists(inPath))
+            {
+                return string.Empty;
+            }
+            using (var stream = new FileStream(inPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                stream.Position = inStart;
+                return new StreamReader(stream).ReadToEnd();
+            }
+        }
+
         public void SetUploadStatus(string inUploadID, int inStatus)
         {
             string path = Path.Combine(this.RelayFolderPath, "Uploads", inUploadID + ".json");

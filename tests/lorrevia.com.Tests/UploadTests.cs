@@ -92,28 +92,10 @@ namespace lorrevia.com.Tests
             }
         }
 
-        /// <summary>
-        /// Starts an upload that storage refuses (no such bucket), as a cut off upload is left.
-        /// </summary>
-        private UploadControl StartRefused(string inPath)
-        {
-            string bucket = m_Fixture.SetRelaySetting("Bucket", "no-such-bucket");
-            try
-            {
-                var control = NewControl();
-                control.Exec_Start(OneMBPieces(), m_Fixture.DatasetID, null, FileCleanTypeCode.NoOperation, inPath, 0);
-                return control;
-            }
-            finally
-            {
-                m_Fixture.SetRelaySetting("Bucket", bucket);
-            }
-        }
-
         [Fact]
         public void StorageRefusal_AbortsAndTellsTheServer()
         {
-            using (var control = StartRefused(NewFile(2 * 1024 * 1024)))
+            using (var control = m_Fixture.StartRefusedUpload(NewFile(2 * 1024 * 1024), null))
             {
                 Assert.True(control.Abort);
                 Assert.Contains("NoSuchBucket", control.AbortComments);
@@ -149,7 +131,7 @@ namespace lorrevia.com.Tests
             string path = NewFile(3 * 1024 * 1024);
             string uploadID;
             KeyRec[] keyRecs;
-            using (var refused = StartRefused(path))
+            using (var refused = m_Fixture.StartRefusedUpload(path, null))
             {
                 uploadID = refused.UploadID;
                 keyRecs = new KeyFile(Convert.ToBase64String(File.ReadAllBytes(refused.KeyFilePath))).KeyRecs;
@@ -175,7 +157,7 @@ namespace lorrevia.com.Tests
         {
             string path = NewFile(2 * 1024 * 1024);
             string uploadID;
-            using (var refused = StartRefused(path))
+            using (var refused = m_Fixture.StartRefusedUpload(path, null))
             {
                 uploadID = refused.UploadID;
             }

@@ -1,3 +1,4 @@
+using lorrevia.com.Bridge.Common;
 using Amazon;
 using Amazon.Runtime;
 using Amazon.S3;
@@ -5,8 +6,6 @@ using Amazon.S3.Model;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Security.Cryptography;
-using System.Text;
 
 namespace lorrevia.com.AWS.Common
 {
@@ -156,16 +155,9 @@ namespace lorrevia.com.AWS.Common
             string inEncodeKey,
             Dictionary<string, string> inHeaders)
         {
-            byte[] inKeyBytes = Encoding.ASCII.GetBytes(inEncodeKey);
-            byte[] inKeyMD5;
-            using (MD5 inMD5 = MD5.Create())
-            {
-                inKeyMD5 = inMD5.ComputeHash(inKeyBytes);
-            }
-
             inHeaders.Add(c_Header_SSECustomerAlgorithm, "AES256");
-            inHeaders.Add(c_Header_SSECustomerKey, Convert.ToBase64String(inKeyBytes));
-            inHeaders.Add(c_Header_SSECustomerKeyMD5, Convert.ToBase64String(inKeyMD5));
+            inHeaders.Add(c_Header_SSECustomerKey, ConvertMethod.String2UTF8Byte(inEncodeKey).Byte2Base64());
+            inHeaders.Add(c_Header_SSECustomerKeyMD5, inEncodeKey.GetMD5_UTF8().Byte2Base64());
         }
 
         /// <summary>
