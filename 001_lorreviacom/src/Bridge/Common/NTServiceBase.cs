@@ -12,9 +12,9 @@ namespace lorrevia.com.Bridge.Common
     /// background main thread waits ServiceStartWaitSeconds, raises MonitorStartEvent once (Cancel
     /// stops the service), and then every MonitorEventIntervalSeconds raises MonitorEvent (Cancel
     /// stops the service) followed by ThreadCheckEvent. OnStop sets StopRequested, raises
-    /// StopRequestEvent once (if MonitorStartEvent was raised) and joins the threads for at most
-    /// 15 seconds. Messages are the numbered texts of the module's resource, written to
-    /// Log/&lt;SystemCD&gt;/&lt;Module&gt;/.
+    /// StopRequestEvent once (if MonitorStartEvent was raised, once it has returned) and joins the
+    /// threads, both within 15 seconds. Messages are the numbered texts of the module's resource,
+    /// written to Log/&lt;SystemCD&gt;/&lt;Module&gt;/.
     /// </summary>
     public class NTServiceBase : ServiceBase
     {
@@ -28,6 +28,7 @@ namespace lorrevia.com.Bridge.Common
         private string[] m_StartArguments = new string[0];
         private Thread m_MainThread = null;
         private readonly ManualResetEvent m_StopEvent = new ManualResetEvent(false);
+        private readonly ManualResetEvent m_MonitorStartEnded = new ManualResetEvent(false);
         private readonly object m_StopLock = new object();
         private volatile bool m_StopRequested = false;
         private bool m_MonitorStarted = false;
@@ -218,6 +219,10 @@ namespace lorrevia.com.Bridge.Common
                 WriteExceptionMessage(ex);
                 startArgs.Cancel = true;
             }
+            finally
+            {
+                m_MonitorStartEnded.Set();
+            }
             if (startArgs.Cancel)
             {
                 StopMyService();
@@ -267,8 +272,11 @@ namespace lorrevia.com.Bridge.Common
             }
             m_StopEvent.Set();
 
+            DateTime deadline = DateTime.UtcNow.AddSeconds(c_StopJoinSeconds);
             if (monitorStarted)
             {
+                // MonitorStartEvent may still be making what StopRequestEvent releases.
+                m_MonitorStartEnded.WaitOne(deadline - DateTime.UtcNow);
                 try
                 {
                     StopRequestEvent(this, new NTServiceStopRequestEventArgs());
@@ -279,7 +287,6 @@ namespace lorrevia.com.Bridge.Common
                 }
             }
 
-            DateTime deadline = DateTime.UtcNow.AddSeconds(c_StopJoinSeconds);
             JoinThread(m_MainThread, deadline);
             JoinMonitorThreads(deadline);
         }
