@@ -76,6 +76,9 @@ namespace lorrevia.com.Tests
             Assert.Equal("user-proxy", read.ProxyServerFQDN);
             Assert.Equal(8888, read.ProxyServerPort);
             Assert.Equal("p\tw", read.ProxyServerUserPassword);
+
+            read.Clear();
+            read.Save();
         }
 
         [Fact]
