@@ -140,6 +140,13 @@ namespace lorrevia.com.Tests
             var closed = new HttpCheck("http://127.0.0.1:" + StandInFixture.GetFreePort() + "/", 10000);
             Assert.False(closed.Check());
             Assert.Equal(-1, closed.RoundTripTime);
+
+            var notHttp = new HttpCheck("ftp://127.0.0.1/", 10000);
+            Assert.False(notHttp.Check());
+            Assert.Contains("ftp://127.0.0.1/", notHttp.ResultMessage);
+            var badHost = new HttpCheck("http://127.0.0.1:" + StandInFixture.GetFreePort() + "/", "bad host", "bad host", 10000, new WebProxyInfoLevelServer());
+            Assert.False(badHost.Check());
+            Assert.Contains("Exception", badHost.ResultMessage);
         }
 
         [System.Web.Services.WebServiceBinding(Name = "Test", Namespace = "http://example.test/")]
@@ -168,8 +175,14 @@ namespace lorrevia.com.Tests
 
             SOAPClientStack.SetSOAPClient(first);
             SOAPClientStack.ClearSOAPClient();
-            Assert.NotSame(first, SOAPClientStack.GetSOAPClient(create, "http://example.test/Service.asmx", proxy));
+            var second = SOAPClientStack.GetSOAPClient(create, "http://example.test/Service.asmx", proxy);
+            Assert.NotSame(first, second);
             Assert.Equal(2, created);
+
+            SOAPClientStack.ClearSOAPClient();
+            SOAPClientStack.SetSOAPClient(second);
+            Assert.NotSame(second, SOAPClientStack.GetSOAPClient(create, "http://example.test/Service.asmx", proxy));
+            Assert.Equal(3, created);
         }
 
         [Fact]

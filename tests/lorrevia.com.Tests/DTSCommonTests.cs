@@ -179,6 +179,24 @@ namespace lorrevia.com.Tests
             Assert.Throws<JsonCheckException>(() => JsonUpload_Start.GetObject(start.GetJsonString()));
         }
 
+        [Fact]
+        public void StorageAccessInfo_ReadsAMissingEncodingFlagAsFalse()
+        {
+            var result = new JsonUpload_Start_Result
+            {
+                UploadID = GUID.GetGUID(),
+                StorageAccessType = StorageAccessTypeCode.AmazonS3,
+                StorageCredential = lorrevia.com.AWS.Common.AWSCredential.GetCredentialString("AKIA0123", "secret"),
+                S3RegionSystemName = "us-east-1",
+                S3BucketName = "bucket",
+            };
+            string json = result.GetJsonString().Replace("\"S3ServerSideEncoding\":null,", "");
+            Assert.DoesNotContain("S3ServerSideEncoding", json);
+            var info = new StorageAccessInfo(JsonUpload_Start_Result.GetObject(json));
+            Assert.False(info.S3ServerSideEncoding);
+            Assert.Equal("AKIA0123", info.S3AccessKey);
+        }
+
         private class MessageWriter : DTSWriteMessageBase
         {
             public override string MethodName { get { return "MessageTest"; } }

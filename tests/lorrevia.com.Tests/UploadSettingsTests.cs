@@ -86,6 +86,10 @@ namespace lorrevia.com.Tests
                 reloaded = NewInstance<INIUploadSRV>();
                 reloaded.INIUploadSRV_Setting_Watchers[0].WriteWatchSeconds = 5;
                 Assert.True(reloaded.Updated);
+
+                File.AppendAllText(path, "WatcherIDs=ADDED" + Environment.NewLine);
+                Assert.True(reloaded.Refresh());
+                Assert.Equal(2, reloaded.INIUploadSRV_Setting_Watchers.Length);
             }
             finally
             {

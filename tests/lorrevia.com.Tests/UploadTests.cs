@@ -69,6 +69,7 @@ namespace lorrevia.com.Tests
             {
                 byte[] keyFile = null;
                 control.ProgressStart = () => keyFile = File.ReadAllBytes(control.KeyFilePath);
+                Assert.Equal("0.00 %", control.EditedProgress);
                 control.Exec_Start(OneMBPieces(), m_Fixture.DatasetID, null, FileCleanTypeCode.NoOperation, path, 0);
 
                 Assert.False(control.Abort, control.AbortComments);

@@ -111,28 +111,28 @@ namespace lorrevia.com.Bridge.Common
             INIHTTPCheck oINIHTTPCheck;
             UTCDateTime dtStartTimeUTC;
 
-            oWebRequest = (HttpWebRequest)WebRequest.Create(m_Uri);
-            // Re-read the proxy settings just before use so edits made since construction apply.
-            m_WebProxyInfoBase.Refresh();
-            oWebRequest.Proxy = m_WebProxyInfoBase.GetWebProxy();
-            oWebRequest.Timeout = m_TimeoutMilliseconds;
-            // Null means keep the Host header taken from the URL; otherwise the request goes to
-            // the URL address but names this host.
-            if (m_HostName != null)
-            {
-                oWebRequest.Host = m_HostName;
-            }
-            if (UserAgent != null)
-            {
-                oWebRequest.UserAgent = UserAgent;
-            }
-            // Redirect policy is read from the shared settings file: auto redirect defaults to on,
-            // with at most 50 hops.
-            oINIHTTPCheck = INIHTTPCheck.GetInstance();
-            oWebRequest.AllowAutoRedirect = oINIHTTPCheck.WebRequestAutoRedirect;
-            oWebRequest.MaximumAutomaticRedirections = oINIHTTPCheck.WebRequestMaximumRedirectCount;
             try
             {
+                oWebRequest = (HttpWebRequest)WebRequest.Create(m_Uri);
+                // Re-read the proxy settings just before use so edits made since construction apply.
+                m_WebProxyInfoBase.Refresh();
+                oWebRequest.Proxy = m_WebProxyInfoBase.GetWebProxy();
+                oWebRequest.Timeout = m_TimeoutMilliseconds;
+                // Null means keep the Host header taken from the URL; otherwise the request goes to
+                // the URL address but names this host.
+                if (m_HostName != null)
+                {
+                    oWebRequest.Host = m_HostName;
+                }
+                if (UserAgent != null)
+                {
+                    oWebRequest.UserAgent = UserAgent;
+                }
+                // Redirect policy is read from the shared settings file: auto redirect defaults to on,
+                // with at most 50 hops.
+                oINIHTTPCheck = INIHTTPCheck.GetInstance();
+                oWebRequest.AllowAutoRedirect = oINIHTTPCheck.WebRequestAutoRedirect;
+                oWebRequest.MaximumAutomaticRedirections = oINIHTTPCheck.WebRequestMaximumRedirectCount;
                 // The clock starts after the request is built, so only the network exchange is
                 // timed.
                 dtStartTimeUTC = UTCDateTime.NowDateTime;

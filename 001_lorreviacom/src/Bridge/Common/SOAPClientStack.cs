@@ -45,28 +45,34 @@ namespace lorrevia.com.Bridge.Common
         public static SoapHttpClientProtocol GetSOAPClient(CreateSOAPClientDelegate inCreateSOAPClientDelegate, string inURL, WebProxyInfoBase inWebProxyInfo)
         {
             string strTempURL = inURL.ToLower();
-            if (!s_SOAPClientStackDictionary.ContainsKey(strTempURL))
+            SOAPClientStack objSOAPClientStack;
+            using (new WaitMutex(c_MutexString))
             {
-                using (new WaitMutex(c_MutexString))
+                // Looked up and added under the mutex so two callers racing on a new URL add only
+                // one pool, and a ClearSOAPClient in between cannot lose it.
+                if (!s_SOAPClientStackDictionary.ContainsKey(strTempURL))
                 {
-                    // Checked again under the mutex so two callers racing on a new URL add only
-                    // one pool.
-                    if (!s_SOAPClientStackDictionary.ContainsKey(strTempURL))
-                    {
-                        s_SOAPClientStackDictionary.Add(strTempURL, new SOAPClientStack(inURL, inWebProxyInfo));
-                    }
+                    s_SOAPClientStackDictionary.Add(strTempURL, new SOAPClientStack(inURL, inWebProxyInfo));
                 }
+                objSOAPClientStack = s_SOAPClientStackDictionary[strTempURL];
             }
-            return s_SOAPClientStackDictionary[strTempURL].GetSOAPClient_Instance(inCreateSOAPClientDelegate);
+            return objSOAPClientStack.GetSOAPClient_Instance(inCreateSOAPClientDelegate);
         }
 
         /// <summary>
-        /// Returns a client to the pool for its Url; the pool for that URL must exist, or the
-        /// dictionary lookup throws.
+        /// Returns a client to the pool for its Url; a client whose pool was cleared is dropped.
         /// </summary>
         public static void SetSOAPClient(SoapHttpClientProtocol inSOAPClient)
         {
-            s_SOAPClientStackDictionary[inSOAPClient.Url.ToLower()].SetSOAPClient_Instance(inSOAPClient);
+            SOAPClientStack objSOAPClientStack;
+            using (new WaitMutex(c_MutexString))
+            {
+                s_SOAPClientStackDictionary.TryGetValue(inSOAPClient.Url.ToLower(), out objSOAPClientStack);
+            }
+            if (objSOAPClientStack != null)
+            {
+                objSOAPClientStack.SetSOAPClient_Instance(inSOAPClient);
+            }
         }
 
         /// <summary>

@@ -86,9 +86,9 @@ namespace lorrevia.com.DTS.Common
             Interlocked.Add(ref m_ProgressCurrentLenth, inPieceLength);
         }
         /// <summary>
-        /// 進捗（0 ～ 10,000）
+        /// 進捗（0 ～ 10,000）（最大バイト数が未設定か0の間は0）
         /// </summary>
-        public int Progress { get { return (int)(ProgressCurrentLenth * 10000 / ProgressMaximumLength); } }
+        public int Progress { get { return ProgressMaximumLength == 0 ? 0 : (int)(ProgressCurrentLenth * 10000 / ProgressMaximumLength); } }
         /// <summary>
         /// 進捗（0.00 ～ 100.00）
         /// </summary>

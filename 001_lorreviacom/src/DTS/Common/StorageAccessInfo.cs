@@ -69,9 +69,8 @@ namespace lorrevia.com.DTS.Common
         {
             this.StorageAccessType = inJsonAccessInfo.StorageAccessType;
             AWSCredential t_Credential = new AWSCredential(inJsonAccessInfo.StorageCredential);
-            // Reads .Value directly, so a JSON object with no S3ServerSideEncoding value throws
-            // here.
-            this.S3ServerSideEncoding = inJsonAccessInfo.S3ServerSideEncoding.Value;
+            // A JSON object with no S3ServerSideEncoding value means no server-side encoding.
+            this.S3ServerSideEncoding = inJsonAccessInfo.S3ServerSideEncoding.GetValueOrDefault();
             this.S3AccessKey = t_Credential.AccessKey;
             this.S3SecretAccessKey = t_Credential.SecretAccessKey;
             this.S3RegionSystemName = inJsonAccessInfo.S3RegionSystemName;

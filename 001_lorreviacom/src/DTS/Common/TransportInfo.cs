@@ -101,9 +101,9 @@ namespace lorrevia.com.DTS.Common
             {
                 LocalNetworkBandwidthMBps = 1;
             }
-            // MB/s times 1024×1024 gives bytes per second, for example 12 gives 12,582,912. An int
-            // overflows from 2048 MB/s, which is about 16 Gbps.
-            this.TargetPerformance = LocalNetworkBandwidthMBps * 1024 * 1024;
+            // MB/s times 1024×1024 gives bytes per second, for example 12 gives 12,582,912. From
+            // 2048 MB/s, about 16 Gbps, the result is held at int.MaxValue.
+            this.TargetPerformance = (int)System.Math.Min((long)LocalNetworkBandwidthMBps * 1024 * 1024, int.MaxValue);
             WriteInformationMessage("Load", 1010, EditedTargetPerformance);
 
             // The piece size comes before the thread count and the queue length, so subclasses can

@@ -45,7 +45,6 @@ namespace lorrevia.com.DTS.Common
             this.APIPrimaryOwnerCD = inAPIPrimaryOwnerCD;
             this.APIAccessID = inAPIAccessID;
             this.APIAccessPassword = inAPIAccessPassword;
-            this.BadRequest2Throw = false;
             this.m_UCSRestClient = null;
         }
 

@@ -35,9 +35,9 @@ namespace lorrevia.com.DTS.Json
         }
 
         /// <summary>
-        /// Must be present: the reader takes .Value.
+        /// May be left out: StorageAccessInfo then reads it as false.
         /// </summary>
-        [System.Runtime.Serialization.DataMember(EmitDefaultValue = true, IsRequired = true)]
+        [System.Runtime.Serialization.DataMember(EmitDefaultValue = true, IsRequired = false)]
         public bool? S3ServerSideEncoding
         {
             get;

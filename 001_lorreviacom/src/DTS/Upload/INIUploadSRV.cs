@@ -370,6 +370,8 @@ namespace lorrevia.com.DTS.Upload
             List<string> wWatcherIDList = new List<string>(m_INIFile[c_WatcherIDs].Params);
             wWatcherIDList.Sort((a, b) => { return string.Compare(a, b); });
             m_WatcherIDs = wWatcherIDList.ToArray();
+            // The watchers are built again from the reloaded IDs when next read.
+            m_INIUploadSRV_Setting_Watchers = null;
 
             // A reload forgets pending removals and all changed flags, so unsaved changes are
             // lost.

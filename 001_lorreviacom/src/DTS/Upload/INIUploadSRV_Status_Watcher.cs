@@ -56,7 +56,7 @@ namespace lorrevia.com.DTS.Upload
 		/// <summary>
 		/// 前にセットされていたパラメータ
 		/// </summary>
-		public SavedInstance[] SavedInstances { get { return m_SavedInstanceList.ToArray(); } }
+		public SavedInstance[] SavedInstances { get { lock(m_INIFile) { return m_SavedInstanceList.ToArray(); } } }
 		private const string c_SavedInstances = "SavedInstances";
 		private List<SavedInstance> m_SavedInstanceList;
 
