@@ -345,7 +345,7 @@ namespace lorrevia.com.DTS.Upload
 
         /// <summary>
         /// Built lazily from WatcherIDs and sorted with the watchers' own comparison; the cached
-        /// array is cleared only when it is replaced through the setter.
+        /// array is replaced through the setter and cleared when the file is loaded again.
         /// </summary>
         public INIUploadSRV_Setting_Watcher[] INIUploadSRV_Setting_Watchers
         {
@@ -442,6 +442,7 @@ namespace lorrevia.com.DTS.Upload
             List<string> tWatcherIDList = new List<string>(m_INIFile[c_WatcherIDs].Params);
             tWatcherIDList.Sort(string.Compare);
             m_WatcherIDs = tWatcherIDList.ToArray();
+            m_INIUploadSRV_Setting_Watchers = null;
             m_RemovedINIUploadSRV_Setting_WatcherList = new List<INIUploadSRV_Setting_Watcher>();
 
             doClearUpdate();

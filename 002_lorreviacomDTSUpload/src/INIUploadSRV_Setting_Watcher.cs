@@ -225,13 +225,15 @@ namespace lorrevia.com.DTS.Upload
                             // The upload folder is a subfolder of FolderPath, named by the
                             // service-wide setting, so FolderPath must be set before first use;
                             // the result is cached and later changes to FolderPath do not move it.
-                            m_UploadFolderInfo = new DirectoryInfo( Path.Combine( FolderPath, INIUploadSRV.INIInstance.UploadFolderName ) );
+                            DirectoryInfo tUploadFolderInfo = new DirectoryInfo( Path.Combine( FolderPath, INIUploadSRV.INIInstance.UploadFolderName ) );
                             // The folder is created on first access if missing, so reading this
-                            // property can touch the file system.
-                            if ( !m_UploadFolderInfo.Exists )
+                            // property can touch the file system; it is published only once it
+                            // exists.
+                            if ( !tUploadFolderInfo.Exists )
                             {
-                                m_UploadFolderInfo.Create();
+                                tUploadFolderInfo.Create();
                             }
+                            m_UploadFolderInfo = tUploadFolderInfo;
                         }
                     }
                 }

@@ -54,7 +54,7 @@ namespace lorrevia.com.DTS.Upload
         /// <summary>
         /// 保存されているInstance(Mode + UploadID)
         /// </summary>
-        public SavedInstance[] SavedInstances => m_SavedInstanceList.ToArray();
+        public SavedInstance[] SavedInstances { get { lock ( m_INIFile ) { return ( m_SavedInstanceList.ToArray() ); } } }
 
         /// <summary>
         /// インスタンスを追加

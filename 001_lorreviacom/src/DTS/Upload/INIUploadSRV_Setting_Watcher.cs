@@ -228,10 +228,11 @@ namespace lorrevia.com.DTS.Upload
 						{
 							// The path is cached on first use; later changes to FolderPath do not
 							// move this folder.
-							m_UploadFolderInfo = new DirectoryInfo(Path.Combine(FolderPath, INIUploadSRV.INIInstance.UploadFolderName));
+							DirectoryInfo uploadFolderInfo = new DirectoryInfo(Path.Combine(FolderPath, INIUploadSRV.INIInstance.UploadFolderName));
 							// Getting this property creates the folder on disk when it does not
-							// exist.
-							if(m_UploadFolderInfo.Exists == false) { m_UploadFolderInfo.Create(); }
+							// exist; the field is set only once the folder is there.
+							if(uploadFolderInfo.Exists == false) { uploadFolderInfo.Create(); }
+							m_UploadFolderInfo = uploadFolderInfo;
 						}
 					}
 				}
