@@ -38,8 +38,8 @@ namespace DTSUploadSetting
 
         /// <summary>
         /// Syncs the status label, its image and both sets of Start/Stop menu items with the
-        /// service state. With no service, every service control is disabled and hidden and nothing
-        /// else runs.
+        /// service state. With no service, every service control is disabled and hidden and the
+        /// label goes back to "???".
         /// </summary>
         private void doRefreshService(NTService inService)
         {
@@ -53,6 +53,9 @@ namespace DTSUploadSetting
                 this.menuContextServiceStart.Visible = false;
                 this.menuContextServiceStop.Enabled = false;
                 this.menuContextServiceStop.Visible = false;
+                // Back to the designer's "???", so the status of a service installed again always
+                // goes through.
+                this.toolServiceStatus.Text = "???";
                 return;
             }
 
