@@ -23,7 +23,7 @@ namespace lorrevia.com.DTS.Upload
                 // instance.
                 if (s_INIUploadSRV == null)
                 {
-                    using (var wDummy = new WaitMutex(c_WaitMutexString))
+                    using (new WaitMutex(c_WaitMutexString))
                     {
                         if (s_INIUploadSRV == null)
                         {

@@ -552,74 +552,74 @@ namespace lorrevia.com.DTS.Upload
 			}
 
 			//進捗メッセージ表示
-			string aMethodName = inParantThreadName + "/KeyFile";
-			WriteInformationMessage(aMethodName,6100);
+			string aMethodName_KeyFile = inParantThreadName + "/KeyFile";
+			WriteInformationMessage(aMethodName_KeyFile,6100);
 
 			//キーファイルのQueueControl生成
-			using (UploadQueueControl_KeyFile aQueueControl = new UploadQueueControl_KeyFile(this,KeyFile2nd,KeyFilePath))
+			using (UploadQueueControl_KeyFile aQueueControl_KeyFile = new UploadQueueControl_KeyFile(this,KeyFile2nd,KeyFilePath))
 			{
 				//キューコントロール本体の実行
-				aQueueControl.Exec(aMethodName);
+				aQueueControl_KeyFile.Exec(aMethodName_KeyFile);
 
 				//キューコントロールのしゅうりょうを確認する
-				if (aQueueControl.Abort)
+				if (aQueueControl_KeyFile.Abort)
 				{
 					//API・Abort実行
 					SaveContinueFile();
 					// The abort comment must be set before the Abort API is called, because
 					// API_Abort sends AbortComments.
-					SetAbort(aQueueControl.AbortComments);
+					SetAbort(aQueueControl_KeyFile.AbortComments);
 					UCSAPIControl.CallAPI_RetryControl(API_Abort);
-					WriteWarningMessage(aMethodName,6000);
+					WriteWarningMessage(aMethodName_KeyFile,6000);
 					return;
 				}
 
-				if (aQueueControl.Cancel)
+				if (aQueueControl_KeyFile.Cancel)
 				{
 					//API・AcceptCancel実行
 					SaveContinueFile();
-					SetCancel(aQueueControl.CancelComments);
+					SetCancel(aQueueControl_KeyFile.CancelComments);
 					UCSAPIControl.CallAPI_RetryControl(API_AcceptCancel);
-					WriteWarningMessage(aMethodName,6010);
+					WriteWarningMessage(aMethodName_KeyFile,6010);
 					return;
 				}
 			}
 
 			//進捗メッセージ表示
-			WriteInformationMessage(aMethodName,6110);
+			WriteInformationMessage(aMethodName_KeyFile,6110);
 
 			//データファイルのQueueControl生成
-			string aMethodName2 = inParantThreadName + "/Data";
-			WriteInformationMessage(aMethodName2,6200);
-			using (UploadQueueControl_Data aQueueControl2 = new UploadQueueControl_Data(this,KeyFileReader,DataReader))
+			string aMethodName_Data = inParantThreadName + "/Data";
+			WriteInformationMessage(aMethodName_Data,6200);
+			using (UploadQueueControl_Data aQueueControl_Data = new UploadQueueControl_Data(this,KeyFileReader,DataReader))
 			{
 				//キューコントロール本体の実行
-				aQueueControl2.Exec(aMethodName2);
+				aQueueControl_Data.Exec(aMethodName_Data);
 
 				//キューコントロールのしゅうりょうを確認する
-				if (aQueueControl2.Abort)
+				if (aQueueControl_Data.Abort)
 				{
 					//API・Abort実行
 					SaveContinueFile();
-					SetAbort(aQueueControl2.AbortComments);
+					SetAbort(aQueueControl_Data.AbortComments);
 					UCSAPIControl.CallAPI_RetryControl(API_Abort);
-					WriteWarningMessage(aMethodName2,6020);
+					WriteWarningMessage(aMethodName_Data,6020);
 					return;
 				}
 
-				if (aQueueControl2.Cancel)
+				if (aQueueControl_Data.Cancel)
 				{
 					//API・AcceptCancel実行
 					SaveContinueFile();
-					SetCancel(aQueueControl2.CancelComments);
+					SetCancel(aQueueControl_Data.CancelComments);
 					UCSAPIControl.CallAPI_RetryControl(API_AcceptCancel);
-					WriteWarningMessage(aMethodName2,6030);
+					WriteWarningMessage(aMethodName_Data,6030);
 					return;
 				}
 			}
 
 			//終了行追加
-			WriteInformationMessage(aMethodName2,6210);
+			WriteInformationMessage(aMethodName_Data,6210);
 
 			//API・Complete実行
 			UCSAPIControl.CallAPI_RetryControl(API_Complete);

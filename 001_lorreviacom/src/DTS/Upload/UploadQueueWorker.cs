@@ -51,11 +51,11 @@ namespace lorrevia.com.DTS.Upload
                 aPiece = aUploadQueueInstance.KeyRec.Encode(aUploadQueueInstance.Piece);
             }
 
-			var sHeader = doS3GetHeader(aUploadQueueInstance);
+			var aHeader = doS3GetHeader(aUploadQueueInstance);
 			S3Client.Put(UploadControl.StorageAccessInfo.S3BucketName
 						, "/" + aUploadQueueInstance.KeyRec.AccessKey
                         , null
-						, sHeader
+						, aHeader
                         , aPiece);
 		}
 
