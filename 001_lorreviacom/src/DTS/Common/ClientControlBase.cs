@@ -97,7 +97,7 @@ namespace lorrevia.com.DTS.Common
             get
             {
                 // 2500 / 100.0 gives "25.00 %".
-                double dblEditedProgress = (double)Progress;
+                double dblEditedProgress = Progress;
                 dblEditedProgress = dblEditedProgress / 100.0;
                 return dblEditedProgress.ToString("#,##0.00") + " %";
             }

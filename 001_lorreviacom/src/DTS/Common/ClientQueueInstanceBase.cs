@@ -20,7 +20,7 @@ namespace lorrevia.com.DTS.Common
 
 		public string EditedAccessDataLength
 		{
-			get { return FileControl.EditFileSizeExtension((long)AccessDataLength); }
+			get { return FileControl.EditFileSizeExtension(AccessDataLength); }
 		}
 
 		/// <summary>

@@ -73,7 +73,7 @@ namespace lorrevia.com.DTS.Common
             t_StringBuilder.Append(inFilePath.ToLower());
             t_StringBuilder.Append('\t');
             t_StringBuilder.Append(inFileCreateTime.SaveDateTimeWithMillisec);
-            return t_StringBuilder.ToString().GetMD5_UTF8().Byte2HexString(); ;
+            return t_StringBuilder.ToString().GetMD5_UTF8().Byte2HexString();
         }
     }
 }

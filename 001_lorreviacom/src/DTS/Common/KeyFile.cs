@@ -126,7 +126,7 @@ namespace lorrevia.com.DTS.Common
                 {
                     // Computed in long so a large piece count cannot overflow. With 3 pieces only
                     // exactly 136 bytes is accepted, and extra bytes are rejected too.
-                    long length = (long)this.KeyHead.PieceCount;
+                    long length = this.KeyHead.PieceCount;
                     length *= KeyRec.RecLength;
                     length += KeyHead.RecLength;
                     if (value.Length != length)
@@ -614,7 +614,7 @@ namespace lorrevia.com.DTS.Common
         {
             get
             {
-                byte[] wByte = new byte[32];
+                byte[] wByte = new byte[RecLength];
 
                 byte[] aKey = ConvertMethod.HexString2Byte(this.AccessKey);
                 byte[] eKey = ConvertMethod.HexString2Byte(this.EncodeKey);

@@ -13,9 +13,7 @@ namespace lorrevia.com.DTS.Json
         /// </summary>
         public static JsonUpload_Start_Result GetObject(string inJsonString)
         {
-            var v = JsonBase.Deserialize<JsonUpload_Start_Result>(inJsonString);
-
-            return v;
+            return JsonBase.Deserialize<JsonUpload_Start_Result>(inJsonString);
         }
 
         public static string GetJsonString(JsonUpload_Start_Result inJsonUpload_Start_Result)
