@@ -512,9 +512,9 @@ namespace lorrevia.com.DTS.Common
         /// </summary>
         private int doGetPhysicalMemoryMB()
         {
-            Microsoft.VisualBasic.Devices.ComputerInfo t_CUI = new ComputerInfo();
+            Microsoft.VisualBasic.Devices.ComputerInfo t_ComputerInfo = new ComputerInfo();
 
-            return (int)(t_CUI.TotalPhysicalMemory / 1024 / 1024);
+            return (int)(t_ComputerInfo.TotalPhysicalMemory / 1024 / 1024);
         }
 
         /// <summary>

@@ -86,21 +86,21 @@ namespace lorrevia.com.DTS.Common
             // constructor is still running, so derived fields are not yet initialised.
             AddArgumentDictionary(LocalArgumentDictionary);
 
-            EXEArguments _EXEArguments = new EXEArguments(LocalArgumentDictionary);
+            EXEArguments LocalEXEArguments = new EXEArguments(LocalArgumentDictionary);
 
             // Settings are loaded and checked before the owner and data set codes, because both
             // the owner fallback and the REST call read INIRelayENV.
-            INIRelayENV = new INIRelayENV(_EXEArguments[c_INIFileName]);
+            INIRelayENV = new INIRelayENV(LocalEXEArguments[c_INIFileName]);
             INIRelayENV.CheckSetting2Throw();
 
             // Owner must come first: doGetDatasetCD builds its request path from OwnerID, which is
             // set only here.
-            doGetOwnerCD(_EXEArguments);
-            doGetDatasetCD(_EXEArguments);
+            doGetOwnerCD(LocalEXEArguments);
+            doGetDatasetCD(LocalEXEArguments);
 
             // Derived classes read their own switches last, after the owner, data set and
             // JsonDataset are known; any error above stops construction before this call.
-            GetArgumentValue(_EXEArguments);
+            GetArgumentValue(LocalEXEArguments);
         }
 
         /// <summary>
