@@ -191,8 +191,8 @@ namespace lorrevia.com.DTS.Upload
 				string parentFolderPath = targetFile.Directory.FullName;
 				if(targetFile.Exists == true)
 				{
-					string dateFolderName = targetFile.Directory.Name;
-					DirectoryInfo backupDirectoryInfo = new DirectoryInfo(Path.Combine(targetFile.Directory.Parent.Parent.FullName, INIUploadSRV.INIInstance.BackupFolderName, dateFolderName));
+					string sourceFolderName = targetFile.Directory.Name;
+					DirectoryInfo backupDirectoryInfo = new DirectoryInfo(Path.Combine(targetFile.Directory.Parent.Parent.FullName, INIUploadSRV.INIInstance.BackupFolderName, sourceFolderName));
 					//バックアップ先フォルダを作る
 					if(backupDirectoryInfo.Exists == false) { backupDirectoryInfo.Create(); }
 					string toPath = Path.Combine(backupDirectoryInfo.FullName, targetFile.Name);
