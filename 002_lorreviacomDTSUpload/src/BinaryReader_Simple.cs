@@ -142,7 +142,7 @@ namespace lorrevia.com.DTS.Upload
             // increase Count.
             if (inSkip)
             {
-                m_FileStream.Position = m_FileStream.Position + tSize;
+                m_FileStream.Position += tSize;
                 m_Binary = null;
                 return true;
             }

@@ -20,11 +20,9 @@ namespace lorrevia.com.DTS.Upload
         /// </summary>
         public static string GetUploadFilePath(UTCDateTime inNow, string inFilePath)
         {
-            var D = DTSCommonFunc.GetFilePathReplaceDictionary(inNow);
+            var tReplaceDictionary = DTSCommonFunc.GetFilePathReplaceDictionary(inNow);
 
-            var tUploadFilePath = ConvertMethod.StringReplace(inFilePath, D, true);
-
-            return tUploadFilePath;
+            return ConvertMethod.StringReplace(inFilePath, tReplaceDictionary, true);
         }
     }
 }

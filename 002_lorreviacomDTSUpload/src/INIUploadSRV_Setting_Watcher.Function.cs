@@ -42,18 +42,18 @@ namespace lorrevia.com.DTS.Upload
         /// </summary>
         private void doLoad()
         {
-            // Missing keys take defaults: an empty folder, the mask "*.*", enum code 100 for clean
-            // type and dataset type, 90 seconds of write watch, and monitoring enabled.
+            // Missing keys take defaults: an empty folder, the mask "*.*", Backup for the clean type,
+            // Private for the dataset type, 90 seconds of write watch, and monitoring enabled.
             m_FolderPath = m_INIFile[c_FolderPath].GetStringSingleValue( String.Empty );
             m_FileMask = m_INIFile[c_FileMask].GetStringSingleValue( "*.*" );
-            m_FileCleanType = (FileCleanTypeCode)m_INIFile[c_FileCleanType].GetIntSingleValue( 100 );
+            m_FileCleanType = (FileCleanTypeCode)m_INIFile[c_FileCleanType].GetIntSingleValue( (int)FileCleanTypeCode.Backup );
             m_WriteWatchSeconds = m_INIFile[c_WriteWatchSeconds].GetIntSingleValue( 90 );
 
             m_OwnerCD = m_INIFile[c_OwnerCD].GetStringSingleValue( String.Empty );
             m_DatasetID = m_INIFile[c_DatasetID].GetStringSingleValue( String.Empty );
             m_DatasetCD = m_INIFile[c_DatasetCD].GetStringSingleValue( String.Empty );
             m_DatasetName = m_INIFile[c_DatasetName].GetStringSingleValue( String.Empty );
-            m_DatasetType = (DatasetTypeCode)m_INIFile[c_DatasetType].GetIntSingleValue( 100 );
+            m_DatasetType = (DatasetTypeCode)m_INIFile[c_DatasetType].GetIntSingleValue( (int)DatasetTypeCode.Private );
             // The nullable reads keep missing tuning and storage values as null instead of zero.
             m_StorageType_Int = m_INIFile[c_StorageType].GetIntSingleValue_Nullable();
 

@@ -80,9 +80,8 @@ namespace lorrevia.com.DTS.Upload
         {
             // One resume file per owner and upload, e.g. owner "A", upload "B" gives
             // "A_B.uploadcontinue" in the temp folder, which is how a restart locates it again.
-            string wRet = Path.Combine(INIUpload.INIInstance.TempFolderInfo.FullName,
+            return Path.Combine(INIUpload.INIInstance.TempFolderInfo.FullName,
                 inUploadControl.OwnerID + "_" + inUploadControl.UploadID + c_ContinueFileExtension);
-            return wRet;
         }
         #endregion Create
 
@@ -97,22 +96,22 @@ namespace lorrevia.com.DTS.Upload
         private void doLoad()
         {
             this.CompletePieceIDList = new List<string>();
-            using (TextReader wCsvR = new TextReader(this.UploadContinueFilePath,
+            using (TextReader wReader = new TextReader(this.UploadContinueFilePath,
                 FileShare.Read | FileShare.Write | FileShare.Delete, Encoding.UTF8))
             {
                 // An empty file or a different version line is rejected, not read as partial data,
                 // since the field layout of the second line depends on the version.
-                if (!wCsvR.Read()) throw new UserException("Continue File 1st Read Error : " + this.UploadContinueFilePath);
-                if (wCsvR.Line != c_CurrentFileVersion) throw new UserException("Continue File Version Error : " + this.UploadContinueFilePath);
+                if (!wReader.Read()) throw new UserException("Continue File 1st Read Error : " + this.UploadContinueFilePath);
+                if (wReader.Line != c_CurrentFileVersion) throw new UserException("Continue File Version Error : " + this.UploadContinueFilePath);
 
-                if (!wCsvR.Read()) throw new UserException("Continue File 2nd Read Error : " + this.UploadContinueFilePath);
-                this.Record2ndString = wCsvR.Line;
+                if (!wReader.Read()) throw new UserException("Continue File 2nd Read Error : " + this.UploadContinueFilePath);
+                this.Record2ndString = wReader.Line;
 
                 // Every line after the second is a completed piece ID; zero such lines is valid
                 // and means no piece is skipped.
-                while (wCsvR.Read())
+                while (wReader.Read())
                 {
-                    this.CompletePieceIDList.Add(wCsvR.Line);
+                    this.CompletePieceIDList.Add(wReader.Line);
                 }
                 // Sorting is required before building the array because Contains performs a binary
                 // search.
@@ -158,13 +157,13 @@ namespace lorrevia.com.DTS.Upload
         {
             // FileMode.Create rewrites the whole file each save, so the written list is always the
             // full current set of completed pieces.
-            using (TextWriter wCsvW = new TextWriter(this.UploadContinueFilePath, FileShare.None, FileMode.Create, Encoding.UTF8))
+            using (TextWriter wWriter = new TextWriter(this.UploadContinueFilePath, FileShare.None, FileMode.Create, Encoding.UTF8))
             {
-                wCsvW.Write(c_CurrentFileVersion);
-                wCsvW.Write(this.Record2ndString);
+                wWriter.Write(c_CurrentFileVersion);
+                wWriter.Write(this.Record2ndString);
                 foreach (string wComplete in this.CompletePieceIDList)
                 {
-                    wCsvW.Write(wComplete);
+                    wWriter.Write(wComplete);
                 }
             }
         }
@@ -181,20 +180,20 @@ namespace lorrevia.com.DTS.Upload
             if (this.FileCleanType == FileCleanTypeCode.Backup)
             {
                 FileInfo wUploadFile = new FileInfo(UploadFilePath);
-                string wS3FolderName = wUploadFile.Directory.FullName;
+                string wSourceFolderPath = wUploadFile.Directory.FullName;
                 if (wUploadFile.Exists)
                 {
-                    string wS3Folder = wUploadFile.Directory.Name;
+                    string wSourceFolderName = wUploadFile.Directory.Name;
                     // The backup keeps the source folder's name under BackupFolderName placed two
                     // levels above the source folder.
-                    DirectoryInfo wBackupFolder = new DirectoryInfo(Path.Combine(wUploadFile.Directory.Parent.Parent.FullName, INIUploadSRV.INIInstance.BackupFolderName, wS3Folder));
+                    DirectoryInfo wBackupFolder = new DirectoryInfo(Path.Combine(wUploadFile.Directory.Parent.Parent.FullName, INIUploadSRV.INIInstance.BackupFolderName, wSourceFolderName));
                     if (!wBackupFolder.Exists) wBackupFolder.Create();
                     string wNewUploadFilePath = Path.Combine(wBackupFolder.FullName, wUploadFile.Name);
                     wUploadFile.MoveTo(wNewUploadFilePath);
                 }
                 // The whole source folder is removed after the file is backed up, including
                 // anything else left inside it.
-                doDeleteFolder(wS3FolderName);
+                doDeleteFolder(wSourceFolderPath);
             }
             else if (this.FileCleanType == FileCleanTypeCode.Delete)
             {

@@ -170,9 +170,9 @@ namespace lorrevia.com.DTS.Upload
 
             // The key file covers only UploadLength, split into pieces of PieceLength, so piece
             // records line up with data read from UploadPosition.
-            KeyFile.SaveKeyFile(this.KeyFilePath, KeyFileTypeCode.SHA256, this.UploadLength, this.TransportInfo.PieceLength);
+            KeyFile.SaveKeyFile(this.KeyFilePath, KeyFileTypeCode.DataFile, this.UploadLength, this.TransportInfo.PieceLength);
             this.KeyFileReader = new KeyFileReader(this.KeyFilePath);
-            this.KeyFile2nd = new KeyFile(KeyFileTypeCode.Hash256, this.KeyFileReader.FileLength, this.TransportInfo.PieceLength);
+            this.KeyFile2nd = new KeyFile(KeyFileTypeCode.KeyFile, this.KeyFileReader.FileLength, this.TransportInfo.PieceLength);
 
             JsonUpload_Start_Result wResult = JsonUpload_Start_Result.GetObject(
                 UCSAPIControl.CallAPI_RetryControl(this.doAPI_Start).Content);
@@ -390,16 +390,16 @@ namespace lorrevia.com.DTS.Upload
         /// <returns></returns>
         private UploadContinueFile doGetRestartContinueFile()
         {
-            string wContinueFileName = lorrevia.com.DTS.Upload.UploadContinueFile.GetContinueFilePath(this);
-            if (!File.Exists(wContinueFileName))
-                throw new UserException("ContinueFile Not Found : " + wContinueFileName);
+            string wContinueFilePath = UploadContinueFile.GetContinueFilePath(this);
+            if (!File.Exists(wContinueFilePath))
+                throw new UserException("ContinueFile Not Found : " + wContinueFilePath);
 
-            UploadContinueFile wCon = new UploadContinueFile(wContinueFileName);
+            UploadContinueFile wUploadContinueFile = new UploadContinueFile(wContinueFilePath);
 
-            if (!File.Exists(wCon.KeyFilePath))
-                throw new UserException("KeyFile Not Found : " + wCon.KeyFilePath);
+            if (!File.Exists(wUploadContinueFile.KeyFilePath))
+                throw new UserException("KeyFile Not Found : " + wUploadContinueFile.KeyFilePath);
 
-            return wCon;
+            return wUploadContinueFile;
         }
 
 
