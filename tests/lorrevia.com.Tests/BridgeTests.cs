@@ -47,7 +47,7 @@ namespace lorrevia.com.Tests
             saved.Save();
 
             var read = new WebProxyInfoLevelServer();
-            Assert.True(read.ExitsINIFile);
+            Assert.True(read.ExistsINIFile);
             Assert.Equal(saved.EncodeString, read.EncodeString);
             string text = File.ReadAllText(new INIWebProxy().INIFilePath);
             Assert.Contains("ProxyServerFQDN=proxy.example", text);

@@ -62,7 +62,7 @@ namespace lorrevia.com.Bridge.Common
             this.doLoad();
         }
 
-        public bool ExitsINIFile
+        public bool ExistsINIFile
         {
             get
             {

@@ -8,13 +8,13 @@ namespace lorrevia.com.Bridge.Common
         /// <summary>
         /// 設定ファイルの存在
         /// </summary>
-        public bool ExitsINIFile
+        public bool ExistsINIFile
         {
             // A new file object is read each call, so the result follows the file as it is now.
             get
             {
                 INIWebProxy oINIWebProxy = new INIWebProxy();
-                return oINIWebProxy.ExitsINIFile;
+                return oINIWebProxy.ExistsINIFile;
             }
         }
 
