@@ -550,12 +550,12 @@ namespace DTSUploadSetting
 
             if (rUCSResultInfo.HttpStatus != HttpStatusCode.OK)
             {
-                if ((int)rUCSResultInfo.BadRequest_ErrorCD == 9202)
+                if (rUCSResultInfo.BadRequest_ErrorCD == (int)JsonErrorResult.ApiErrorCodeValue.OwnerUnknown)
                 {
                     this.ErrorMessage(2020);
                     return false;
                 }
-                if ((int)rUCSResultInfo.BadRequest_ErrorCD == 7002)
+                if (rUCSResultInfo.BadRequest_ErrorCD == (int)JsonErrorResult.ApiErrorCodeValue.DatasetUnknown)
                 {
                     this.ErrorMessage(2030);
                     return false;

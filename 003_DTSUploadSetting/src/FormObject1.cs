@@ -117,7 +117,7 @@ namespace DTSUploadSetting
                 }
                 //ネットワーク平均帯域幅 [Mbps]
                 if (!this.INIUploadSRV_Setting_Watcher.NetworkBandwidthMbps.HasValue) {
-                    this.comboBoxBandwidth.Text = ((INIClientBase)INIUpload.INIInstance).Default_NetworkBandwidthMbps.ToString();
+                    this.comboBoxBandwidth.Text = INIUpload.INIInstance.Default_NetworkBandwidthMbps.ToString();
                 }
                 else {
                     this.comboBoxBandwidth.Text = INIUploadSRV_Setting_Watcher.NetworkBandwidthMbps.ToString();
@@ -452,14 +452,14 @@ namespace DTSUploadSetting
             }
 
             //OwnerIDが不正
-            if ((int)ucsResultInfo.BadRequest_ErrorCD == 9202)
+            if (ucsResultInfo.BadRequest_ErrorCD == (int)JsonErrorResult.ApiErrorCodeValue.OwnerUnknown)
             {
                 this.ErrorMessage(2020);
                 this.textBoxOwnerCD.Focus();
                 return null;
             }
             //DatasetCDが不正
-            if ((int)ucsResultInfo.BadRequest_ErrorCD == 7002)
+            if (ucsResultInfo.BadRequest_ErrorCD == (int)JsonErrorResult.ApiErrorCodeValue.DatasetUnknown)
             {
                 this.ErrorMessage(2030);
                 this.textBoxDatasetCD.Focus();
@@ -489,14 +489,14 @@ namespace DTSUploadSetting
             if (ucsResultInfo.HttpStatus != System.Net.HttpStatusCode.OK)
             {
                 //OwnerIDが不正
-                if ((int)ucsResultInfo.BadRequest_ErrorCD == 9202)
+                if (ucsResultInfo.BadRequest_ErrorCD == (int)JsonErrorResult.ApiErrorCodeValue.OwnerUnknown)
                 {
                     this.ErrorMessage(2020);
                     this.textBoxOwnerCD.Focus();
                     return false;
                 }
                 //DatasetCDが不正
-                if ((int)ucsResultInfo.BadRequest_ErrorCD == 7002)
+                if (ucsResultInfo.BadRequest_ErrorCD == (int)JsonErrorResult.ApiErrorCodeValue.DatasetUnknown)
                 {
                     this.ErrorMessage(2030);
                     this.textBoxDatasetCD.Focus();
@@ -564,8 +564,8 @@ namespace DTSUploadSetting
             // Integer division truncates, so multiplying back by 8 reproduces the value only for
             // exact multiples of 8: 24 / 8 = 3 and 3 * 8 = 24 passes, while 20 / 8 = 2 and 2 * 8 =
             // 16 fails.
-            int remainder = networkBandwidthMbps / 8;
-            if ((networkBandwidthMbps != (remainder * 8)))
+            int quotient = networkBandwidthMbps / 8;
+            if ((networkBandwidthMbps != (quotient * 8)))
             {
                 this.ErrorMessage(2070, this.labelBandwidth.Text);
                 this.comboBoxBandwidth.Focus();
