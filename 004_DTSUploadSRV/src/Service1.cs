@@ -18,7 +18,6 @@ using lorrevia.com.UCS.Json;
 using lorrevia.com.UCS.Rest;
 using lorrevia.com.UCS.Relay.Common;
 
-using UCSControlException = lorrevia.com.DTS.Common.UCSAPIControlException;
 
 namespace DTSUploadSRV
 {
@@ -524,7 +523,7 @@ namespace DTSUploadSRV
                     }
                 }
             }
-            catch (UCSControlException ex)
+            catch (UCSAPIControlException ex)
             {
                 // Only an unauthorized reply stops the service; other relay API errors are dropped
                 // and retried on the next check.
@@ -546,7 +545,7 @@ namespace DTSUploadSRV
         /// </summary>
         private JsonOwner[] doGetJsonOwner(UCSAPIControl4Enqueue inUCSAPIControl4Enqueue)
         {
-            if (!doCheckOwnerInternal())
+            if (!doCheckOwnerInterval())
             {
                 return m_JsonOwners;
             }
@@ -588,7 +587,7 @@ namespace DTSUploadSRV
             return m_JsonOwners;
         }
 
-        private bool doCheckOwnerInternal()
+        private bool doCheckOwnerInterval()
         {
             UTCDateTime nowTime = UTCDateTime.NowDateTime;
 
