@@ -72,7 +72,7 @@ namespace DTSUploadSRV
                 {
                     // An unknown dataset comes back as null instead of an exception. Any other bad
                     // request or any non-OK status is thrown to the caller.
-                    if ((int)wUCSResult.BadRequest_ErrorCD == (int)JsonErrorResult.ApiErrorCodeValue.DatasetUnknown)
+                    if (wUCSResult.BadRequest_ErrorCD == (int)JsonErrorResult.ApiErrorCodeValue.DatasetUnknown)
                     {
                         return null;
                     }

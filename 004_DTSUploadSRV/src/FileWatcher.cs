@@ -96,14 +96,14 @@ namespace DTSUploadSRV
             {
                 return;
             }
-            DirectoryInfo wFilePathInfo = new DirectoryInfo(this.INIUploadSRV_Setting_Watcher.FolderPath);
-            if (wFilePathInfo.Exists)
+            DirectoryInfo wFolderPathInfo = new DirectoryInfo(this.INIUploadSRV_Setting_Watcher.FolderPath);
+            if (wFolderPathInfo.Exists)
             {
                 // フォルダが有る
                 if (!this.FolderExists)
                 {
                     // 以前は無かった -> うれしい 
-                    this.Service1.WriteInformationMessage(920, wFilePathInfo.FullName);
+                    this.Service1.WriteInformationMessage(920, wFolderPathInfo.FullName);
                     this.FolderExists = true;
                 }
             }
@@ -113,7 +113,7 @@ namespace DTSUploadSRV
                 if (this.FolderExists)
                 {
                     // 以前はあった -> かなしい
-                    this.Service1.WriteWarningMessage(910, wFilePathInfo.FullName);
+                    this.Service1.WriteWarningMessage(910, wFolderPathInfo.FullName);
                     this.FolderExists = false;
                 }
                 // Without the folder there is nothing to enumerate, so the scan stops here.
@@ -121,7 +121,7 @@ namespace DTSUploadSRV
             }
 
             // フォルダ内のファイルをチェック
-            foreach (FileInfo wFileInfo in FileControl.GetFileInfosWithWildCard(wFilePathInfo, this.INIUploadSRV_Setting_Watcher.FileMask))
+            foreach (FileInfo wFileInfo in FileControl.GetFileInfosWithWildCard(wFolderPathInfo, this.INIUploadSRV_Setting_Watcher.FileMask))
             {
                 AddWaitFile(wFileInfo);
             }

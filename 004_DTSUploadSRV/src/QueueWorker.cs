@@ -36,9 +36,9 @@ namespace DTSUploadSRV
                 {
                     doWorkerThread_Restart();
                 }
-                catch (Exception eee)
+                catch (Exception ex)
                 {
-                    m_QueueInstance.WriteErrorMessage(999, m_QueueInstance.GetInstanceInfo(), UserException.GetExceptionMessage(eee));
+                    m_QueueInstance.WriteErrorMessage(999, m_QueueInstance.GetInstanceInfo(), UserException.GetExceptionMessage(ex));
                 }
                 finally
                 {
@@ -60,15 +60,15 @@ namespace DTSUploadSRV
                     // later.
                     m_QueueInstance.INIUploadSRV_Setting_Watcher.INIUploadSRV_Status_Watcher.RemoveInstance(m_QueueInstance.UploadID);
                 }
-                catch (UCSAPIControlBadRequest eeb)
+                catch (UCSAPIControlBadRequest ex)
                 {
-                    m_QueueInstance.WriteErrorMessage(999, m_QueueInstance.GetInstanceInfo(), UserException.GetExceptionMessage(eeb));
+                    m_QueueInstance.WriteErrorMessage(999, m_QueueInstance.GetInstanceInfo(), UserException.GetExceptionMessage(ex));
                     m_QueueInstance.WriteErrorMessage(131, m_QueueInstance.GetInstanceInfo());
                     m_QueueInstance.INIUploadSRV_Setting_Watcher.INIUploadSRV_Status_Watcher.RemoveInstance(m_QueueInstance.UploadID);
                 }
-                catch (Exception eee)
+                catch (Exception ex)
                 {
-                    m_QueueInstance.WriteErrorMessage(999, m_QueueInstance.GetInstanceInfo(), UserException.GetExceptionMessage(eee));
+                    m_QueueInstance.WriteErrorMessage(999, m_QueueInstance.GetInstanceInfo(), UserException.GetExceptionMessage(ex));
                     m_QueueInstance.WriteErrorMessage(130, m_QueueInstance.GetInstanceInfo());
                 }
             }
